@@ -211,7 +211,7 @@ namespace Emi2
                         // spaces as one argument.
                         var psi = new System.Diagnostics.ProcessStartInfo()
                         {
-                            FileName = "explorer.exe " ,
+                            FileName = "explorer.exe",
                             Arguments = "\"" + directory + "\""
                         };
                         System.Diagnostics.Process.Start(psi);
@@ -354,6 +354,12 @@ namespace Emi2
                         e.Handled = true;
                     }
                     break;
+                default:
+                    // Letter and digit keys are commands for Emi2_KeyPress. Marking them handled
+                    // keeps Mono's ListBox from first jumping to the item whose name starts with
+                    // that character.
+                    e.Handled = char.IsLetterOrDigit((char)e.KeyCode);
+                    break;
             }
             this.UpdateTitle();
             this.service.UpdateFilterModeLabel(filterModeLabel);
@@ -374,6 +380,20 @@ namespace Emi2
         private void mainPictureBox_MouseMove(object sender, MouseEventArgs e)
         {
             service.OnMouserMove(mainPictureBox, e);
+        }
+
+        private void fileListBox_PreviewKeyDown(object sender, PreviewKeyDownEventArgs e)
+        {
+            // Arrows with Shift or Ctrl must reach Emi2_KeyDown, not move the focus.
+            switch (e.KeyCode)
+            {
+                case Keys.Up:
+                case Keys.Down:
+                case Keys.Left:
+                case Keys.Right:
+                    e.IsInputKey = true;
+                    break;
+            }
         }
 
         private void fileListBox_DrawItem(object sender, DrawItemEventArgs e)
@@ -469,13 +489,14 @@ namespace Emi2
             this.fileListBox.TabIndex = 0;
             this.fileListBox.DrawItem += new DrawItemEventHandler(this.fileListBox_DrawItem);
             this.fileListBox.SelectedIndexChanged += new EventHandler(this.fileListBox_SelectedIndexChanged);
+            this.fileListBox.PreviewKeyDown += new PreviewKeyDownEventHandler(this.fileListBox_PreviewKeyDown);
             // 
             // filterModeLabel
             // 
             this.filterModeLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             this.filterModeLabel.Location = new Point(3, 607);
             this.filterModeLabel.Name = "filterModeLabel";
-            this.filterModeLabel.Size = new Size(144, 11);
+            this.filterModeLabel.Size = new Size(144, 16);
             this.filterModeLabel.TabIndex = 2;
             this.filterModeLabel.Text = "D: 〇 B:〇 H:〇";
             // 

@@ -12,7 +12,7 @@ namespace Emi2
         private static Emi2Context instance = null;
         public static string NOIMAGE_PATH_KEYWORD = "NoImage";
         public static string JUMPDIR_DATFILE = "emi2.dat";
-        public static string IMAGELOADING_PATH = @"images\imageloading.png";
+        public static string IMAGELOADING_PATH = System.IO.Path.Combine("images", "imageloading.png");
 
         public enum FileListFilterType
         {

@@ -436,9 +436,9 @@ namespace Emi2 {
             string[] fileListElems = markerAutoDir.MarkMap.Keys.ToArray();
             if (fileListElems.Length > 0)
             {
-                // The first auto-marked name, whether file or directory, becomes the initial
-                // selection; for a directory it is given directory display form.
-                selectedItemDispName = Emi2Context.MakeDirDisplayName(fileListElems[0]);
+                // The first auto-marked element, whether file or directory, becomes the initial
+                // selection in its own display form, which brackets a directory only.
+                selectedItemDispName = markerAutoDir.MarkMap[fileListElems[0]].DisplayName;
             }
 
             // 指定したディレクトリに移動する
@@ -1137,7 +1137,7 @@ namespace Emi2 {
 
                     // The new name is joined onto the existing parent; a name with separators or
                     // an invalid one shows up only as the failure dialog below.
-                    string newFullPath = dirInfo.Parent.FullName + @"\" + dialog.filename;
+                    string newFullPath = dirInfo.Parent.FullName + Path.DirectorySeparatorChar + dialog.filename;
 
                     // リネーム後に親ディレクトリ名を表示する
                     string parentFullPath = parentDir.FullName;
@@ -1188,7 +1188,7 @@ namespace Emi2 {
 
                     afterFilename = dialog.filename;
 
-                       string newFullPath = dirInfo.FullName + @"\" + dialog.filename;
+                       string newFullPath = dirInfo.FullName + Path.DirectorySeparatorChar + dialog.filename;
 
                     GC.Collect();
                     await Task.Delay(100);
@@ -1255,12 +1255,12 @@ namespace Emi2 {
                 FileListElement shortcutTargetElem = shortcutMarker.MarkMap[key];
                 // Only shortcuts stored under the current folder are updated here; shortcuts in
                 // other folders that point into the renamed item are left unchanged.
-                string prevPrefix = prevFilename + "\\";
+                string prevPrefix = prevFilename + Path.DirectorySeparatorChar;
                 if (shortcutTargetElem.FileName.StartsWith(prevPrefix)) {
 
                     // ベースアイテムが一致するので，ショートカットアイテムを変更する
-                    shortcutTargetElem.FileName = afterFilename + "\\" + shortcutTargetElem.FileName.Substring(prevPrefix.Length);
-                    shortcutTargetElem.FullPath = targetPath + "\\" + shortcutTargetElem.FileName;
+                    shortcutTargetElem.FileName = afterFilename + Path.DirectorySeparatorChar + shortcutTargetElem.FileName.Substring(prevPrefix.Length);
+                    shortcutTargetElem.FullPath = targetPath + Path.DirectorySeparatorChar + shortcutTargetElem.FileName;
                     shortcutTargetElem.DirImagePath = null;
                     shortcutTargetElem.updateSortKey();
                     shortcutMarker.MarkMap.Remove(key);
@@ -1552,7 +1552,7 @@ namespace Emi2 {
             }
             // The loading image is read from the application folder; Load throws if that file is
             // missing.
-            pictureBox.Load(context.AppPath + @"\" + Emi2Context.IMAGELOADING_PATH);
+            pictureBox.Load(context.AppPath + Path.DirectorySeparatorChar + Emi2Context.IMAGELOADING_PATH);
         }
 
         // 強制リロードする
@@ -1827,8 +1827,8 @@ namespace Emi2 {
 
             // The shortcut key is "current folder name\item name" relative to the parent;
             // UpdateFileMarkers relies on this prefix form when a folder is renamed.
-            string fileName = me.Name + "\\" + selectedElement.FileName;
-            string fullPath = parent.FullName + "\\" + fileName;
+            string fileName = me.Name + Path.DirectorySeparatorChar + selectedElement.FileName;
+            string fullPath = parent.FullName + Path.DirectorySeparatorChar + fileName;
 
             FileListElement shortcutDir = new FileListElement(selectedElement.IsDir, fileName, fullPath);
 

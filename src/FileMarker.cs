@@ -47,7 +47,7 @@ namespace Emi2
                 return;
             }
 
-            var path = basePath + @"\" + MarkerName + ".dat";
+            var path = basePath + Path.DirectorySeparatorChar + MarkerName + ".dat";
             var fi = new FileInfo(path);
 
 
@@ -103,7 +103,7 @@ namespace Emi2
             if (basePath == null)
                 return;
 
-            var path = basePath + @"\" + MarkerName + ".dat";
+            var path = basePath + Path.DirectorySeparatorChar + MarkerName + ".dat";
             var fi = new FileInfo(path);
 
             // Cleared before the existence check, so a folder without a marker file reads as
@@ -148,7 +148,7 @@ namespace Emi2
                     }
                     else if (fileList == null)
                     {
-                        var fullpath = basePath + @"\" + aLine;
+                        var fullpath = basePath + Path.DirectorySeparatorChar + aLine;
                         if (File.Exists(fullpath) || Directory.Exists(fullpath))
                         {
                             // A name may refer to a folder, so the directory flag comes from the
@@ -183,7 +183,7 @@ namespace Emi2
                 return;
             }
 
-            var current = basePath + @"\" + MarkerName + ".dat";
+            var current = basePath + Path.DirectorySeparatorChar + MarkerName + ".dat";
             var fi = new FileInfo(current);
 
             if (!fi.Exists)
