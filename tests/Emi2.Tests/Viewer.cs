@@ -75,7 +75,7 @@ namespace Emi2.Tests
         }
 
         public void Open(string folder = "", string select = null) =>
-            Service.OnChangeDirectory(At(folder).TrimEnd(Path.DirectorySeparatorChar), List, select, "");
+            Service.OnChangeDirectory(At(folder), List, select, "");
 
         public string[] Names => List.Items.Cast<object>().Select(x => x.ToString()).ToArray();
 
