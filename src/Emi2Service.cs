@@ -1198,12 +1198,12 @@ namespace Emi2 {
                         if (!(newFullPath).Equals(targetFilePth)) {
                             fileInfo.MoveTo(newFullPath);
                         }
+                        // markerのファイル名更新
+                        this.UpdateFileMarkers(context.CurrentPath, prevFilename, afterFilename);
                     }
                     catch {
                         MessageBox.Show("ファイル名を変更できませんでした。[" + newFullPath);
                     }
-                    // markerのファイル名更新
-                    this.UpdateFileMarkers(context.CurrentPath, prevFilename, afterFilename);
 
                     // ディレクトリ移動
                     this.OnChangeDirectory(dirInfo.FullName, fileListBox, dialog.filename, filterString);

@@ -30,6 +30,11 @@ namespace Emi2.Tests
                 Assert.True(File.Exists(v.At("z.png")));
                 Assert.False(File.Exists(v.At("a.png")));
                 Assert.Equal(new[] { "z.png" }, v.Lines("", "bookmark"));
+                Rename(v, "b.png");
+                Viewer.Answer(DialogResult.OK);
+                Viewer.Until(() => v.Selected == "b.png");
+                Assert.True(File.Exists(v.At("z.png")) && File.Exists(v.At("b.png")));
+                Assert.Equal(new[] { "z.png" }, v.Lines("", "bookmark"));
                 v.Select("[s]");
                 Rename(v, "t");
                 Viewer.Until(() => v.Selected == "[t]");
