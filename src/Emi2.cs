@@ -184,6 +184,7 @@ namespace Emi2
                                 fileListBox.SelectedIndex = 0;
                             }
                         }
+                        dlg.Dispose();
                     e.Handled = true;
                         break;
                     case "r":
@@ -221,6 +222,7 @@ namespace Emi2
                         var dlg2 = new HelpDialog();
                         dlg2.StartPosition = FormStartPosition.CenterParent;
                         dlg2.ShowDialog();
+                        dlg2.Dispose();
                         e.Handled = true;
                         break;
 

@@ -764,13 +764,13 @@ namespace Emi2 {
             FileListElement newElem = GetCurrentElem(fileListBox);
             if (newElem != null && !newElem.IsDir && !newElem.FileName.ToUpper().EndsWith(".PDF")) {
                 try {
-                    // The file is opened only to read its height, and this Bitmap is never
-                    // disposed, so the file stays locked until the GC collects it.
+                    // The file is opened only to read its height, and is released right after.
                     Bitmap bmpTarget = new Bitmap(newElem.FullPath);
                     int clipSize = 0;
                     if (mainPictureBox.SizeMode == PictureBoxSizeMode.AutoSize) {
                         clipSize = (int)(bmpTarget.Height * context.Scale) - mainPictureBox.Parent.ClientRectangle.Height;
                     }
+                    bmpTarget.Dispose();
                     if (clipSize > 0) {
                         mainPictureBox.Location = new Point(0, (-clipSize));
                     }
@@ -1646,28 +1646,28 @@ namespace Emi2 {
             // The later checks win: auto-enter over favourite over hidden over shortcut, and
             // selection overrides them all.
             Color backColor = Color.FromArgb(255, 255, 255);
-            // A new SolidBrush is created on every paint and never disposed.
-            Brush foreBrush = new SolidBrush(Color.FromArgb(0, 0, 0));
+            // The stock brushes are shared and need no disposing.
+            Brush foreBrush = Brushes.Black;
             if (targetShortcutMarker) {
                 backColor = Color.FromArgb(192, 255, 192);
-                foreBrush = new SolidBrush(Color.FromArgb(0, 0, 0));
+                foreBrush = Brushes.Black;
             }
             if (targetHiddenMarker) {
                 backColor = Color.Gray;
-                foreBrush = new SolidBrush(Color.FromArgb(0, 0, 0));
+                foreBrush = Brushes.Black;
             }
             if (targetBookmarkMarker) {
                 backColor = Color.FromArgb(255, 255, 128);
-                foreBrush = new SolidBrush(Color.FromArgb(0, 0, 0));
+                foreBrush = Brushes.Black;
             }
             if (targetAutoDirMarker) {
                 backColor = Color.FromArgb(0, 128, 0);
-                foreBrush = new SolidBrush(Color.FromArgb(0, 0, 0));
+                foreBrush = Brushes.Black;
             }
 
             if ((e.State & DrawItemState.Selected) != 0) {
                 // selected
-                foreBrush = new SolidBrush(Color.FromArgb(255, 255, 255));
+                foreBrush = Brushes.White;
                 backColor = SystemColors.Highlight;
             }
 
