@@ -381,7 +381,7 @@ namespace Emi2
 
         private void mainPictureBox_MouseMove(object sender, MouseEventArgs e)
         {
-            service.OnMouserMove(mainPictureBox, e);
+            service.OnMouseMove(mainPictureBox, e);
         }
 
         private void fileListBox_PreviewKeyDown(object sender, PreviewKeyDownEventArgs e)

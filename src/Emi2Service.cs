@@ -236,16 +236,16 @@ namespace Emi2 {
 
             // A fresh marker is used so that reading targetPath here does not overwrite the
             // shortcut entries held in this.shortcutMarker for the current folder.
-            FileMarker shorCutMarker = new FileMarker(this.shortcutMarker.MarkerName);
-            shorCutMarker.Read(targetPath, null);
-            List<FileListElement> shorCutElems = shorCutMarker.MarkMap.Values.ToList();
-            if (shorCutElems.Count > 0) {
-                elemList.AddRange(shorCutElems);
+            FileMarker targetShortcutMarker = new FileMarker(this.shortcutMarker.MarkerName);
+            targetShortcutMarker.Read(targetPath, null);
+            List<FileListElement> targetShortcutElems = targetShortcutMarker.MarkMap.Values.ToList();
+            if (targetShortcutElems.Count > 0) {
+                elemList.AddRange(targetShortcutElems);
             }
             else {
                 // When a folder's shortcut file holds no entries it is deleted, so empty marker
                 // files do not accumulate.
-                shorCutMarker.Delete(targetPath);
+                targetShortcutMarker.Delete(targetPath);
             }
 
             return elemList;
@@ -519,13 +519,13 @@ namespace Emi2 {
 
             //自動移動マーカ有りで画像ファイルを探す。
             //自動移動マーカを下に下にたどって探索する。
-            string atp = targetDir;
+            string autoTargetPath = targetDir;
             // Preview lookup follows auto-marks first: an auto-marked image in the folder wins at
             // once, otherwise the search descends into its auto-marked directory.
             while (true) {
                 FileMarker markerAutoDir = new FileMarker(autoMarker.MarkerName);
-                var atpMakeFileList = this.MakeFileList(atp);
-                markerAutoDir.Read(atp, atpMakeFileList);
+                var autoTargetFileList = this.MakeFileList(autoTargetPath);
+                markerAutoDir.Read(autoTargetPath, autoTargetFileList);
                 if (markerAutoDir.MarkMap.Count == 0)
                     break;
 
@@ -543,7 +543,7 @@ namespace Emi2 {
                 if (autoDirDir == null)
                     break;
 
-                atp = autoDirDir.FullPath;
+                autoTargetPath = autoDirDir.FullPath;
             }
 
             if (displayTargetFilePath != null)
@@ -551,15 +551,15 @@ namespace Emi2 {
 
             //自動移動マーカがいずれも一致しなかった。
             //しかたないので普通に画像ファイルを探しにいく。
-            //atpの下から画像ファイルを探す。
+            //autoTargetPathの下から画像ファイルを探す。
 
             string fullPath = null;
 
-            // The fallback scans atp, which is the deepest folder the auto-mark walk reached, not
-            // necessarily targetDir.
+            // The fallback scans autoTargetPath, which is the deepest folder the auto-mark walk
+            // reached, not necessarily targetDir.
             String[] files = new string[0];
             try {
-                files = Directory.GetFiles(atp);
+                files = Directory.GetFiles(autoTargetPath);
             }
             catch {
                 return null;
@@ -572,7 +572,7 @@ namespace Emi2 {
 
             // Passing filesList keeps the hidden marks that match these files, so the first image
             // that is not hidden in sort order becomes the preview.
-            markerHidden.Read(atp, filesList);
+            markerHidden.Read(autoTargetPath, filesList);
 
             if (filesList.Count == 0) {
                 return null;
@@ -678,7 +678,7 @@ namespace Emi2 {
             // In AutoSize mode a Location.Y of 0 or more means the top edge of the image is
             // visible.
             int picY = mainPictureBox.Location.Y;
-            int containerHiehgt = mainPictureBox.Parent.ClientRectangle.Height;
+            int containerHeight = mainPictureBox.Parent.ClientRectangle.Height;
 
             FileListElement elem = GetCurrentElem(fileListBox);
             if (elem.IsDir) {
@@ -702,7 +702,7 @@ namespace Emi2 {
                     // This scrolls up by half the pane height but never past the top. For example,
                     // with a pane 600 high and Y = -200, the new Y is -200 + 300 = 100, which is
                     // clamped to 0.
-                    int up_height = containerHiehgt / 2;
+                    int up_height = containerHeight / 2;
                     Point p = mainPictureBox.Location;
                     int new_y = p.Y + up_height;
                     if (new_y > 0) {
@@ -791,11 +791,11 @@ namespace Emi2 {
             }
             int picHeight = (mainPictureBox.Image != null) ? mainPictureBox.Image.Height : 0;
             Rectangle containerRange = mainPictureBox.Parent.ClientRectangle;
-            int containerHiehgt = containerRange.Height;
+            int containerHeight = containerRange.Height;
             // picY is the scroll offset as a positive number; isImageBottom is true once the
             // visible bottom edge reaches the image height.
             int picY = -mainPictureBox.Location.Y;
-            int bottomOffsetY = picY + containerHiehgt;
+            int bottomOffsetY = picY + containerHeight;
             bool isImageBottom = bottomOffsetY >= picHeight;
 
             FileListElement elem = GetCurrentElem(fileListBox);
@@ -810,15 +810,15 @@ namespace Emi2 {
                     this.OnKeyDown_ChangeSelected(fileListBox, mainPictureBox, toBookmark, toggleHidden);
                 }
                 else if (mainPictureBox.SizeMode == PictureBoxSizeMode.AutoSize) {
-                    int maxClipSize = picHeight - containerHiehgt;
+                    int maxClipSize = picHeight - containerHeight;
                     Point p = mainPictureBox.Location;
-                    int half_height = containerHiehgt / 2;
+                    int half_height = containerHeight / 2;
                     int new_y = 0;
                     // Scrolls down by half the pane, clamped so the image bottom lines up with the
                     // pane bottom. For example, with image height 1500, pane 600 and offset 700,
                     // 700 + 300 >= 900, so Y becomes -900.
                     if (picY + half_height >= maxClipSize) {
-                        new_y = -(picHeight - containerHiehgt);
+                        new_y = -(picHeight - containerHeight);
                     }
                     else {
                         new_y = p.Y - half_height;
@@ -912,8 +912,7 @@ namespace Emi2 {
             int picX = -mainPictureBox.Location.X;
             int rightOffsetX = picX + containerWidth;
 
-            // Despite its name, this flag means the right edge of the image is visible.
-            bool isImageBottom = rightOffsetX >= picWidth;
+            bool isImageRightEnd = rightOffsetX >= picWidth;
 
             // ディレクトリ選択中ならディレクトリに移動
             FileListElement elem = GetCurrentElem(fileListBox);
@@ -925,7 +924,7 @@ namespace Emi2 {
             }
 
             //画像拡大表示かつ画像右端にいないなら およそ1/2で右スクロール  
-            if (mainPictureBox.SizeMode == PictureBoxSizeMode.AutoSize && !isImageBottom) {
+            if (mainPictureBox.SizeMode == PictureBoxSizeMode.AutoSize && !isImageRightEnd) {
                 // Scrolls right by half the pane width, clamped so the image's right edge meets
                 // the pane's right edge.
                 int maxClipSize = picWidth - containerWidth;
@@ -1012,7 +1011,7 @@ namespace Emi2 {
         /// clamped between (pane − image) and 0, so the image can never be pulled inside the pane's
         /// edges.
         /// </summary>
-        internal void OnMouserMove(PictureBox mainPictureBox, MouseEventArgs e) {
+        internal void OnMouseMove(PictureBox mainPictureBox, MouseEventArgs e) {
             if (mainPictureBox.SizeMode == PictureBoxSizeMode.Zoom) {
                 return;
             }
@@ -1171,11 +1170,11 @@ namespace Emi2 {
             }
             else {
 
-                string targetFilePth = elem.FullPath;
-                if (targetFilePth == null) {
+                string targetFilePath = elem.FullPath;
+                if (targetFilePath == null) {
                     return;
                 }
-                FileInfo fileInfo = new FileInfo(targetFilePth);
+                FileInfo fileInfo = new FileInfo(targetFilePath);
                 DirectoryInfo dirInfo = fileInfo.Directory;
 
                 // ファイル名入力画面を表示
@@ -1195,7 +1194,7 @@ namespace Emi2 {
 
                     // リネーム実行し
                     try {
-                        if (!(newFullPath).Equals(targetFilePth)) {
+                        if (!(newFullPath).Equals(targetFilePath)) {
                             fileInfo.MoveTo(newFullPath);
                         }
                         // markerのファイル名更新
@@ -1474,29 +1473,29 @@ namespace Emi2 {
             GC.Collect();
             await Task.Delay(100);
 
-            List<FileListElement> shortCutElems = hiddenMarker.GetFileElementList();
-            List<FileListElement> shortCutDirElems = hiddenMarker.GetDirElementList();
+            List<FileListElement> hiddenFileElems = hiddenMarker.GetFileElementList();
+            List<FileListElement> hiddenDirElems = hiddenMarker.GetDirElementList();
 
-            int cntShorCutFailed = 0;
+            int cntShortCutFailed = 0;
             int cntDeleteFileFailed = 0;
             // A hidden shortcut loses only its marker entry, while a real file is deleted from
             // disk; deleteShortCut saves the shortcut marker on every removal.
-            foreach (FileListElement selem in shortCutElems) {
-                if (shortcutMarker.contains(selem.FileName)) {
+            foreach (FileListElement eachFile in hiddenFileElems) {
+                if (shortcutMarker.contains(eachFile.FileName)) {
                     // ショートカットの場合
-                    if (!this.deleteShortCut(selem)) {
-                        Console.WriteLine("[error] ショートカット削除に失敗 : " + selem.FullPath );
-                        cntShorCutFailed++;
+                    if (!this.deleteShortCut(eachFile)) {
+                        Console.WriteLine("[error] ショートカット削除に失敗 : " + eachFile.FullPath );
+                        cntShortCutFailed++;
                     }
                 }
                 else {
-                    FileInfo fileInfo = new FileInfo(selem.FullPath);
+                    FileInfo fileInfo = new FileInfo(eachFile.FullPath);
                     if (fileInfo.Exists) {
                         try {
                             fileInfo.Delete();
                         }
                         catch {
-                            Console.WriteLine("[error] ファイル削除に失敗 : " + selem.FullPath);
+                            Console.WriteLine("[error] ファイル削除に失敗 : " + eachFile.FullPath);
                             cntDeleteFileFailed++;
                         }
                     }
@@ -1505,12 +1504,12 @@ namespace Emi2 {
             }
 
             int cntDeleteDirFailed = 0;
-            foreach (FileListElement eachDir in shortCutDirElems) {
+            foreach (FileListElement eachDir in hiddenDirElems) {
                 if (shortcutMarker.contains(eachDir.FileName)) {
                     // ショートカットの場合
                     if (!this.deleteShortCut(eachDir)) {
                         Console.WriteLine("[error] ショートカット削除に失敗 : " + eachDir.FullPath );
-                        cntShorCutFailed++;
+                        cntShortCutFailed++;
                     }
                     continue;
                 }
@@ -1532,7 +1531,7 @@ namespace Emi2 {
                 MessageBox.Show("削除処理中にエラーが発生しました。" +
                     "ファイル：" + cntDeleteFileFailed.ToString() + "件，" +
                     "ディレクトリ：" + cntDeleteDirFailed.ToString() + "件，" +
-                    "ショートカット：" + cntShorCutFailed.ToString() + "件");
+                    "ショートカット：" + cntShortCutFailed.ToString() + "件");
             }
 
             // 再度表示しなおし
