@@ -146,25 +146,25 @@ namespace Emi2
                         // Zoom steps by 0.1 and is clamped to 0.1..10.0. For example, ten presses
                         // of "+" from 1.0 give about 2.0, since the steps add in binary floating
                         // point.
-                        Emi2Context.GetInstance().Scale += 0.1;
-                        if (Emi2Context.GetInstance().Scale > 10.0)
+                        context.Scale += 0.1;
+                        if (context.Scale > 10.0)
                         {
-                            Emi2Context.GetInstance().Scale = 10.0;
+                            context.Scale = 10.0;
                         }
                         this.service.RedrawPicture(fileListBox, this.mainPictureBox);
                         e.Handled = true;
                         break;
                     case "-":
-                        Emi2Context.GetInstance().Scale -= 0.1;
-                        if (Emi2Context.GetInstance().Scale < 0.1)
+                        context.Scale -= 0.1;
+                        if (context.Scale < 0.1)
                         {
-                            Emi2Context.GetInstance().Scale = 0.1;
+                            context.Scale = 0.1;
                         }
                         this.service.RedrawPicture(fileListBox, this.mainPictureBox);
                         e.Handled = true;
                         break;
                     case "0":
-                        Emi2Context.GetInstance().Scale = 1;
+                        context.Scale = 1;
                         this.service.RedrawPicture(fileListBox, this.mainPictureBox);
                         e.Handled = true;
                         break;
@@ -206,7 +206,6 @@ namespace Emi2
                             break;
                         }
 
-                        var elem = service.GetCurrentElem(fileListBox);
                         var directory = context.CurrentPath;
                         // The folder path is quoted so that Explorer receives a path containing
                         // spaces as one argument.

@@ -404,9 +404,7 @@ namespace Emi2 {
             if (!normalMode)
             {
 
-                FileListElement elem = (FileListElement)fileListBox.SelectedItem;
-                string selectedItemDisplayName = elem.DisplayName;
-                ReturnPathDto prevPath = new ReturnPathDto(context.CurrentPath, selectedItemDisplayName);
+                ReturnPathDto prevPath = new ReturnPathDto(context.CurrentPath, item.DisplayName);
                 context.ReturnPathStack.Push(prevPath);
             }
             else
@@ -659,8 +657,7 @@ namespace Emi2 {
             pictureBox.Refresh();
             // A 1×1 placeholder is set so that code reading Image.Width or Image.Height never sees
             // null.
-            Bitmap nptImage = new Bitmap(1, 1);
-            pictureBox.Image = nptImage;
+            pictureBox.Image = new Bitmap(1, 1);
         }
 
         internal void RedrawPicture(ListBox fileListBox, PictureBox mainPictureBox) {
@@ -1000,7 +997,7 @@ namespace Emi2 {
             // ディレクトリ選択画面を開く
             if (f.ShowDialog().Equals(DialogResult.OK)) {
                 this.context.ReturnPathStack.Clear();
-                Emi2Context.GetInstance().CurrentPath = f.SelectedPath;
+                context.CurrentPath = f.SelectedPath;
                 // 選択したディレクトリの画像を表示する
                 this.OnChangeDirectory(f.SelectedPath, fileListBox, null, filterString);
             }
@@ -1151,7 +1148,7 @@ namespace Emi2 {
                         GC.Collect();
                         await Task.Delay(100);
 
-                        if (!(newFullPath).Equals(dirInfo.FullName)) {
+                        if (!newFullPath.Equals(dirInfo.FullName)) {
                             dirInfo.MoveTo(newFullPath);
                         }
 
@@ -1194,7 +1191,7 @@ namespace Emi2 {
 
                     // リネーム実行し
                     try {
-                        if (!(newFullPath).Equals(targetFilePath)) {
+                        if (!newFullPath.Equals(targetFilePath)) {
                             fileInfo.MoveTo(newFullPath);
                         }
                         // markerのファイル名更新
@@ -1449,13 +1446,13 @@ namespace Emi2 {
         internal async void DeleteHiddenMarks(ListBox fileListBox, PictureBox pictureBox, string filterString) {
             // Bulk deletion works only on items hidden-marked in the current folder, as loaded by
             // the last OnChangeDirectory.
-            if (hiddenMarker.MarkMap.Count() == 0) {
+            if (hiddenMarker.MarkMap.Count == 0) {
                 MessageBox.Show("Hiddenとしてマークされたアイテムがありません。");
                 return;
             }
 
             // ファイル削除確認ダイアログを表示
-            if (MessageBox.Show("Hiddenとしてマークされたアイテム（" + hiddenMarker.MarkMap.Count().ToString()  + "件）を一括削除しますか", "確認", MessageBoxButtons.YesNo) != DialogResult.Yes) {
+            if (MessageBox.Show("Hiddenとしてマークされたアイテム（" + hiddenMarker.MarkMap.Count.ToString()  + "件）を一括削除しますか", "確認", MessageBoxButtons.YesNo) != DialogResult.Yes) {
                 return;
             }
 
@@ -1564,8 +1561,7 @@ namespace Emi2 {
             }
 
             // リロードの時はカレントディレクトリを再取得する
-            string currentDir = null;
-            currentDir = context.CurrentPath;
+            string currentDir = context.CurrentPath;
 
             // 再度表示しなおし
             this.OnChangeDirectory(currentDir, fileListBox, selectedItemDispName, filterString);
@@ -1813,7 +1809,7 @@ namespace Emi2 {
 
             FileListElement selectedElement = (FileListElement)fileListBox.SelectedItem;
             DirectoryInfo me = new DirectoryInfo(context.CurrentPath);
-            DirectoryInfo parent = (new DirectoryInfo(context.CurrentPath)).Parent;
+            DirectoryInfo parent = me.Parent;
 
             if (parent == null) {
                 return;
