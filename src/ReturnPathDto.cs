@@ -1,8 +1,5 @@
 namespace Emi2
 {
-    using System.CodeDom;
-    using System.Runtime.ConstrainedExecution;
-
     /// <summary>
     /// 戻るボタンで使う情報のクラス
     /// </summary>
@@ -14,7 +11,7 @@ namespace Emi2
         public string fullPath { get; set; }
 
         /// <summary>
-        /// 移動して、選択していたアイテムのお姿
+        /// 移動して、選択していたアイテムの表示名
         /// </summary>
         public string selectedItemDisplayName { get; set; }
 
